@@ -81,7 +81,7 @@ namespace ErrorLog
 
             // The assembly Location is turned into a URI path and unescaped to get a plain full
             // file path.
-            string fullAsmPath = Path.GetFullPath(Uri.UnescapeDataString(new UriBuilder(Assembly.GetExecutingAssembly().Location).Path));
+            string fullAsmPath = Path.GetFullPath(Uri.UnescapeDataString(new UriBuilder(new Uri(Assembly.GetExecutingAssembly().Location)).Path));
 
             string callerProcessPath = Environment.ProcessPath ?? fullAsmPath;
             string appPath = "";
