@@ -464,9 +464,7 @@ namespace _fenlaVik
         /// <returns>DICOM representation of the name - as <see cref="string"/>.</returns>
         public string GetDicomRepresentation()
         {
-            // This passes false, so the result is the same as ToString() and the DICOM-only rules
-            // in Concatenate are not applied here.
-            return Concatenate(false);
+            return Concatenate(true);
         }
         /// <summary>
         /// Obtains the native representation of the name - regardless of DICOM standard. All names written into the output <see cref="string"/> delimited
@@ -498,12 +496,11 @@ namespace _fenlaVik
                         // ... and please over at all groups of a component.
                         nameBuilder.Append(m_NameParts[compexIndex, groupIndex]);
                         // With ForDicom on human names, the middle name follows the given name and
-                        // the suffix, joined by a space. The check looks at index+1, which is only
-                        // the middle name when the index is 1.
+                        // the sixth component follows the suffix, each joined by a space.
                         if ((((compexIndex == 1) || (compexIndex == 4)) && !m_IsVeterinaryUse) & ForDicom && !string.IsNullOrEmpty(m_NameParts[compexIndex + 1, groupIndex]))
                         {
                             nameBuilder.Append(c_SpaceChar);
-                            nameBuilder.Append(m_NameParts[c_MiddleNameIndex, groupIndex]);
+                            nameBuilder.Append(m_NameParts[compexIndex + 1, groupIndex]);
                         }
                         // '=' is written only if some later group of this component has a value,
                         // so trailing empty groups add no separators.
@@ -552,8 +549,8 @@ namespace _fenlaVik
         /// <param name="FullName">Full uncoded or DICOM encoded <see cref="PN"/> - value of this object. If null, all the components are marked as "not available".</param>
         private void Split(string FullName = null)
         {
-            // Each pass takes the nearer of the next '^' and the next '='. int.MaxValue stands for
-            // "no more separator".
+            // Each pass takes the nearer of the next '^' and the next '=', and only that separator
+            // advances. int.MaxValue stands for "no more separator".
             if (string.IsNullOrEmpty(FullName)) return;
             int componentSeparatorCharIndex = -1;
             int groupSeparatorCharIndex = -1;
@@ -574,33 +571,34 @@ namespace _fenlaVik
                 if (groupSeparatorCharIndexTemp < componentSeparatorCharIndexTemp)
                 {
                     if (groupIndex == 3) throw new System.ArgumentException("Too many groups detected in the given name!");
-                    // The start is measured from the last '=' only, so after a '^' the group text
-                    // can start at the wrong place when that '=' came earlier.
-                    namePartIndexFrom = groupSeparatorCharIndex + 1;
+                    // A part starts after the last separator consumed, of either kind.
+                    namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = groupSeparatorCharIndexTemp - namePartIndexFrom;
                     this.SetNamePart(componentIndex, groupIndex++, FullName.Substring(namePartIndexFrom, namePartLength));
                 }
                 else if (componentSeparatorCharIndexTemp < groupSeparatorCharIndexTemp)
                 {
-                    // '^' resets the group to 0 and moves to the next component. For example,
-                    // "Doe^John" fills [0,0]="Doe" and [1,0]="John".
-                    groupIndex = 0;
+                    // '^' stores the part in front of it, then moves to the next component and
+                    // resets the group to 0. For example, "A=B^C" fills [0,0]="A", [0,1]="B" and
+                    // [1,0]="C".
                     if (componentIndex == m_MaxComponentNumber) throw new System.ArgumentException("Too many components detected in the given name!");
-                    namePartIndexFrom = componentSeparatorCharIndex + 1;
+                    if (groupIndex == 3) throw new System.ArgumentException("Too many groups detected in the given name!");
+                    namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = componentSeparatorCharIndexTemp - namePartIndexFrom;
                     this.SetNamePart(componentIndex++, groupIndex, FullName.Substring(namePartIndexFrom, namePartLength));
+                    groupIndex = 0;
                 }
                 else
                 {
                     // When neither separator is left, the rest of the string becomes the last
                     // part.
                     if ((componentIndex == m_MaxComponentNumber) || (groupIndex == 3)) throw new System.ArgumentException("Too many parts detected in the given name!");
-                    namePartIndexFrom = System.Math.Min(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
+                    namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = FullName.Length - namePartIndexFrom;
                     this.SetNamePart(componentIndex, groupIndex, FullName.Substring(namePartIndexFrom, namePartLength));
                 }
-                componentSeparatorCharIndex = componentSeparatorCharIndexTemp;
-                groupSeparatorCharIndex = groupSeparatorCharIndexTemp;
+                if (componentSeparatorCharIndexTemp <= groupSeparatorCharIndexTemp) componentSeparatorCharIndex = componentSeparatorCharIndexTemp;
+                if (groupSeparatorCharIndexTemp <= componentSeparatorCharIndexTemp) groupSeparatorCharIndex = groupSeparatorCharIndexTemp;
             } while (componentSeparatorCharIndex < int.MaxValue || groupSeparatorCharIndex < int.MaxValue);
         }
         /// <summary>
