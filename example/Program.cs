@@ -17,8 +17,9 @@ namespace Example
                 try
                 {
                     PN name = new PN(argument);
-                    Console.WriteLine($"{argument}: family \"{name.AlphabeticFamilyNameComplex}\", given \"{name.AlphabeticGivenNameComplex}\", DICOM \"{name.GetDicomRepresentation()}\"");
-                    ErrorLogSingleton.Instance.AddStringLogToFile(CallerInfo.GetCurrent(), 0, null, "Person name {0} as DICOM {1}", argument, name.GetDicomRepresentation());
+                    string dicom = name.GetDicomRepresentation();
+                    Console.WriteLine($"{argument}: family \"{name.AlphabeticFamilyNameComplex}\", given \"{name.AlphabeticGivenNameComplex}\", DICOM \"{dicom}\"");
+                    ErrorLogSingleton.Instance.AddStringLogToFile(CallerInfo.GetCurrent(), 0, null, "Person name {0} as DICOM {1}", argument, dicom);
                 }
                 catch (ArgumentException exception)
                 {
