@@ -100,11 +100,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(2, 0);
+                return GetNamePart(c_MiddleNameIndex, 0);
             }
             set
             {
-                SetNamePart(2, 0, value);
+                SetNamePart(c_MiddleNameIndex, 0, value);
             }
         }
         /// <summary>
@@ -142,11 +142,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(5, 0);
+                return GetNamePart(c_HL7SixthComponentIndex, 0);
             }
             set
             {
-                SetNamePart(5, 0, value);
+                SetNamePart(c_HL7SixthComponentIndex, 0, value);
             }
         }
         /// <summary>
@@ -222,11 +222,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(2, 1);
+                return GetNamePart(c_MiddleNameIndex, 1);
             }
             set
             {
-                SetNamePart(2, 1, value);
+                SetNamePart(c_MiddleNameIndex, 1, value);
             }
         }
         /// <summary>
@@ -264,11 +264,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(5, 1);
+                return GetNamePart(c_HL7SixthComponentIndex, 1);
             }
             set
             {
-                SetNamePart(5, 1, value);
+                SetNamePart(c_HL7SixthComponentIndex, 1, value);
             }
         }
         /// <summary>
@@ -344,11 +344,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(2, 2);
+                return GetNamePart(c_MiddleNameIndex, 2);
             }
             set
             {
-                SetNamePart(2, 2, value);
+                SetNamePart(c_MiddleNameIndex, 2, value);
             }
         }
         /// <summary>
@@ -386,11 +386,11 @@ namespace _fenlaVik
         {
             get
             {
-                return GetNamePart(5, 2);
+                return GetNamePart(c_HL7SixthComponentIndex, 2);
             }
             set
             {
-                SetNamePart(5, 2, value);
+                SetNamePart(c_HL7SixthComponentIndex, 2, value);
             }
         }
         /// <summary>
@@ -570,7 +570,7 @@ namespace _fenlaVik
                 // [0,0]="A" and [0,1]="B".
                 if (groupSeparatorCharIndexTemp < componentSeparatorCharIndexTemp)
                 {
-                    if (groupIndex == 3) throw new System.ArgumentException("Too many groups detected in the given name!");
+                    if (groupIndex == c_MaxGroupNumber) throw new System.ArgumentException("Too many groups detected in the given name!");
                     // A part starts after the last separator consumed, of either kind.
                     namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = groupSeparatorCharIndexTemp - namePartIndexFrom;
@@ -582,7 +582,7 @@ namespace _fenlaVik
                     // resets the group to 0. For example, "A=B^C" fills [0,0]="A", [0,1]="B" and
                     // [1,0]="C".
                     if (componentIndex == m_MaxComponentNumber) throw new System.ArgumentException("Too many components detected in the given name!");
-                    if (groupIndex == 3) throw new System.ArgumentException("Too many groups detected in the given name!");
+                    if (groupIndex == c_MaxGroupNumber) throw new System.ArgumentException("Too many groups detected in the given name!");
                     namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = componentSeparatorCharIndexTemp - namePartIndexFrom;
                     this.SetNamePart(componentIndex++, groupIndex, FullName.Substring(namePartIndexFrom, namePartLength));
@@ -592,7 +592,7 @@ namespace _fenlaVik
                 {
                     // When neither separator is left, the rest of the string becomes the last
                     // part.
-                    if ((componentIndex == m_MaxComponentNumber) || (groupIndex == 3)) throw new System.ArgumentException("Too many parts detected in the given name!");
+                    if ((componentIndex == m_MaxComponentNumber) || (groupIndex == c_MaxGroupNumber)) throw new System.ArgumentException("Too many parts detected in the given name!");
                     namePartIndexFrom = System.Math.Max(componentSeparatorCharIndex, groupSeparatorCharIndex) + 1;
                     namePartLength = FullName.Length - namePartIndexFrom;
                     this.SetNamePart(componentIndex, groupIndex, FullName.Substring(namePartIndexFrom, namePartLength));
