@@ -33,7 +33,7 @@ namespace _fenlaVik
         private string[,] m_NameParts;
 
         /// <summary>
-        /// onstruct a new instance of the <see cref="PN"/> class. By default, the <paramref name="FullName"/> parameter
+        /// Construct a new instance of the <see cref="PN"/> class. By default, the <paramref name="FullName"/> parameter
         /// is null, the internal <see cref="string"/> buffer is treated as "human person usage".
         /// </summary>
         /// <param name="FullName">Uncoded, regular <see cref="string"/> value of a person name. Used to initialize the <see cref="PN"/> instance.</param>
@@ -485,22 +485,22 @@ namespace _fenlaVik
         {
             System.Text.StringBuilder nameBuilder = new System.Text.StringBuilder();
             // Go through components (complexes)...
-            for (int compexIndex = 0; compexIndex < m_MaxComponentNumber; ++compexIndex)
+            for (int complexIndex = 0; complexIndex < m_MaxComponentNumber; ++complexIndex)
             {
                 // With ForDicom, the middle name and the sixth component are not written as
                 // components of their own.
-                if ((compexIndex != c_MiddleNameIndex && compexIndex != c_HL7SixthComponentIndex) || !ForDicom)
+                if ((complexIndex != c_MiddleNameIndex && complexIndex != c_HL7SixthComponentIndex) || !ForDicom)
                 {
                     for (int groupIndex = 0; groupIndex < c_MaxGroupNumber; ++groupIndex)
                     {
                         // ... and please over at all groups of a component.
-                        nameBuilder.Append(m_NameParts[compexIndex, groupIndex]);
+                        nameBuilder.Append(m_NameParts[complexIndex, groupIndex]);
                         // With ForDicom on human names, the middle name follows the given name and
                         // the sixth component follows the suffix, each joined by a space.
-                        if ((((compexIndex == 1) || (compexIndex == 4)) && !m_IsVeterinaryUse) & ForDicom && !string.IsNullOrEmpty(m_NameParts[compexIndex + 1, groupIndex]))
+                        if ((((complexIndex == 1) || (complexIndex == 4)) && !m_IsVeterinaryUse) & ForDicom && !string.IsNullOrEmpty(m_NameParts[complexIndex + 1, groupIndex]))
                         {
                             nameBuilder.Append(c_SpaceChar);
-                            nameBuilder.Append(m_NameParts[compexIndex + 1, groupIndex]);
+                            nameBuilder.Append(m_NameParts[complexIndex + 1, groupIndex]);
                         }
                         // '=' is written only if some later group of this component has a value,
                         // so trailing empty groups add no separators.
@@ -508,7 +508,7 @@ namespace _fenlaVik
                         // Next group is only valid if any next groups' components are valid. Otherwise group separator char forgeting is OK.
                         for (int nextGroupIndex = groupIndex + 1; nextGroupIndex < c_MaxGroupNumber; ++nextGroupIndex)
                         {
-                            if (!string.IsNullOrEmpty(m_NameParts[compexIndex, nextGroupIndex]))
+                            if (!string.IsNullOrEmpty(m_NameParts[complexIndex, nextGroupIndex]))
                             {
                                 bHasNotNullComponent = true;
                                 break;
@@ -523,18 +523,18 @@ namespace _fenlaVik
                 }
                 // concatenation logic is similar to that one at groups: next component is only valid if any 
                 // its' groups has value. If true complex separator character is added.
-                for (int nextCompexIndex = compexIndex + 1; nextCompexIndex < m_MaxComponentNumber; ++nextCompexIndex)
+                for (int nextComplexIndex = complexIndex + 1; nextComplexIndex < m_MaxComponentNumber; ++nextComplexIndex)
                 {
-                    bool bComplexIsNull = false;
+                    bool bComplexIsNotNull = false;
                     for (int groupIndex = 0; groupIndex < c_MaxGroupNumber; ++groupIndex)
                     {
-                        if (!string.IsNullOrEmpty(m_NameParts[nextCompexIndex, groupIndex]))
+                        if (!string.IsNullOrEmpty(m_NameParts[nextComplexIndex, groupIndex]))
                         {
-                            bComplexIsNull = true;
+                            bComplexIsNotNull = true;
                             break;
                         }
                     }
-                    if (bComplexIsNull)
+                    if (bComplexIsNotNull)
                     {
                         nameBuilder.Append(c_ComponentSeparator);
                         break;
