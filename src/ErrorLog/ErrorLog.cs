@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using ReadOnlyIniFile;
 using _calvoNor;
@@ -49,7 +50,7 @@ namespace ErrorLog
         public bool m_NeedToLog { get; }       // flag for error message logging
         public string m_LogDir { get; } = "";             // log file place
         public string m_LogFileName { get; } = "";        // log file name
-        public bool m_DebugLog { get; } = false;          // debook logging flag
+        public bool m_DebugLog { get; } = false;          // debug logging flag
         public bool m_InfoLog { get; } = false;           // info logging flag
         protected readonly bool m_CutOff = true;                 // cut off process of log file
         protected readonly long m_CutOffSizeInBytes = 64 * 1024 * 1024;
@@ -118,7 +119,7 @@ namespace ErrorLog
 
                     // IIS worker processes get the app pool name from "-ap name" or "-ap "name""
                     // added to the log file name, so pools do not share one file.
-                    System.Text.RegularExpressions.Match match = System.Text.RegularExpressions.Regex.Match(arguments, @"[-/]ap\s+(""[^""]+""|[^\s""]+)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                    Match match = Regex.Match(arguments, @"[-/]ap\s+(""[^""]+""|[^\s""]+)", RegexOptions.IgnoreCase);
 
                     if (match.Success && (match.Groups.Count == 2))
                     {
@@ -322,9 +323,9 @@ namespace ErrorLog
                 ci.CallerFilePath,
                 ci.CallerLineNumber,
                 ci.CallerMemberName,
-                Environment.CurrentManagedThreadId.ToString());
+                Environment.CurrentManagedThreadId);
 
-            // Call stack trace addition requred?
+            // Call stack trace addition required?
             if (maxFrames != 0)
             {
                 StackTrace stackDump = new StackTrace(skipFrames, true);
@@ -389,7 +390,7 @@ namespace ErrorLog
                     {
                         lock (m_LockObject)
                         {
-                            using (FileStream logFile = new System.IO.FileStream(m_LogFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
+                            using (FileStream logFile = new FileStream(m_LogFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.Read))
                             {
                                 writeSuccess = false;
                                 while (!writeSuccess)
@@ -398,8 +399,8 @@ namespace ErrorLog
                                     {
                                         // Every writer locks the same single byte at a fixed
                                         // offset, so processes sharing the file take turns. The
-                                        // value fits in an int for older frameworks.
-                                        logFile.Lock(0xfffffffe, 1); // !!! Compatibility with .NETFramework! widht long value conversioon
+                                        // offset is a uint literal, kept so for .NET Framework.
+                                        logFile.Lock(0xfffffffe, 1);
                                         writeSuccess = true;
                                     }
                                     catch (IOException)
@@ -417,13 +418,13 @@ namespace ErrorLog
                                 }
 
                                 logFile.Write(logLineBytes, 0, logLineBytes.Length);
-                                logFile.Unlock(0xfffffffe, 1); // !!! Compatibility with .NETFramework! widht long value conversioon
+                                logFile.Unlock(0xfffffffe, 1);
                                 logFile.Close();
 
                             }
                         }
                     }
-                    catch (System.IO.IOException)
+                    catch (IOException)
                     {
                         // Opening the file is retried every millisecond for about 100 ms. After
                         // that the entry is dropped instead of blocking the caller.
@@ -489,7 +490,7 @@ namespace ErrorLog
             catch (Exception) { /* not an option ... */ }
         }
 
-        public void AddExceptionToLogFile(CallerInfo ci, System.Exception exception)
+        public void AddExceptionToLogFile(CallerInfo ci, Exception exception)
         {
             try
             {
